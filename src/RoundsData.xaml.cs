@@ -274,6 +274,7 @@ namespace BridgeTimer
         {
             MyData.CounterSet = MyData.MinutesPerRound;
             MyData.countdownRunning = false;
+            MyData.inTransit = false;
             MyData.TournamentLastUsed = tournament.Text;
             MyData.showBoardParam = this.showBoard.IsChecked.GetValueOrDefault();
             MyData.showRoundParam = this.showRound.IsChecked.GetValueOrDefault();
