@@ -42,10 +42,7 @@ namespace BridgeTimer
             {
                 using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
                 {
-                    float dpiX = graphics.DpiX;
-                    float dpiY = graphics.DpiY;
-                    float[] myDpi = { dpiX = dpiX, dpiY = dpiY };
-                    return myDpi;
+                    return new float[] { graphics.DpiX, graphics.DpiY };
                 }
             }
         }
