@@ -42,7 +42,7 @@ namespace BridgeTimer
             }
             catch { }
 
-            Rectangle screen_resolution = MyData.secondaryScreen != null ? MyData.secondaryScreen.WorkingArea : System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
+            Rectangle workingRectangle = MyData.secondaryScreen != null ? MyData.secondaryScreen.WorkingArea : System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
             try
             {
                  simpleSound = new SoundPlayer(MyData.soundFile);
@@ -54,8 +54,8 @@ namespace BridgeTimer
 
             if (MyData.screenSecond == false)
             {
-                this.Top = screen_resolution.Top;
-                this.Left = screen_resolution.Left;
+                this.Top = workingRectangle.Top;
+                this.Left = workingRectangle.Left;
                 this.Width = System.Windows.SystemParameters.WorkArea.Width; 
                 this.Height = System.Windows.SystemParameters.WorkArea.Height;
             }
@@ -101,10 +101,10 @@ namespace BridgeTimer
                 dispatcherTimer.Start();
             UpdatePlayPauseButton();
 
-            KeyDown += new KeyEventHandler(MainWindow_KeyDown);
+            KeyDown += new KeyEventHandler(CounterWindow_KeyDown);
         }
 
-        private void MainWindow_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void CounterWindow_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.OemPlus || e.Key == Key.Add)
             {
@@ -220,32 +220,32 @@ namespace BridgeTimer
         * Input: Current round, number of boards to play, total board number, time left, round duration.
         * Output: None.
         */
-        public void RunCounter(int roundNumber, int totalRoundsData, int numberOfBourds, double counterSet, int totalRoundTime)
+        public void RunCounter(int roundNumber, int totalRoundsData, int numberOfBoards, double counterSet, int totalRoundTime)
         {
             ApplyBoardRoundVisibility();
             if ((int)counterSet == totalRoundTime)
             {
                 SetRunningClock(counterSet, false);
-                if (Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBourds)) + 1) > MyData.BoardsPerRound)
+                if (Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBoards)) + 1) > MyData.BoardsPerRound)
                 {
-                    runningBoard.Counter1 = MyData.BoardsPerRound.ToString() + "/" + numberOfBourds.ToString();
+                    runningBoard.Counter1 = MyData.BoardsPerRound.ToString() + "/" + numberOfBoards.ToString();
                 }
                 else
                 {
-                    runningBoard.Counter1 = Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBourds)) + 1).ToString() + "/" + numberOfBourds.ToString();
+                    runningBoard.Counter1 = Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBoards)) + 1).ToString() + "/" + numberOfBoards.ToString();
                 }
                 runningRound.Counter1 = roundNumber.ToString() + "/" + totalRoundsData.ToString();
             }
             else if (counterSet > 0)
             {
                 SetRunningClock(counterSet, true);
-                if (Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBourds)) + 1) > MyData.BoardsPerRound)
+                if (Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBoards)) + 1) > MyData.BoardsPerRound)
                 {
-                    runningBoard.Counter1 = MyData.BoardsPerRound.ToString() + "/" + numberOfBourds.ToString();
+                    runningBoard.Counter1 = MyData.BoardsPerRound.ToString() + "/" + numberOfBoards.ToString();
                 }
                 else
                 {
-                    runningBoard.Counter1 = Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBourds)) + 1).ToString() + "/" + numberOfBourds.ToString();
+                    runningBoard.Counter1 = Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBoards)) + 1).ToString() + "/" + numberOfBoards.ToString();
                 }
                 runningRound.Counter1 = roundNumber.ToString() + "/" + totalRoundsData.ToString();
 
@@ -262,7 +262,7 @@ namespace BridgeTimer
             else
             {
                 SetRunningClock(counterSet, false);
-                runningBoard.Counter1 = numberOfBourds.ToString() + "/" + numberOfBourds.ToString();
+                runningBoard.Counter1 = numberOfBoards.ToString() + "/" + numberOfBoards.ToString();
                 if (roundNumber < MyData.Rounds)
                 {
                     roundNumber++;
@@ -333,9 +333,9 @@ namespace BridgeTimer
             double H = hs * scale;
             clockOnlyRoundHost.Height = H;
             double wrPx = wr * (H / hr);
-            const double Throat_PERCENTAGE = 0.45;
-            double throat = H * Throat_PERCENTAGE;
-            double gapLeft = clockOnlyRoundHost.Margin.Left + wrPx + throat;
+            const double GAP_PERCENTAGE = 0.45;
+            double gap = H * GAP_PERCENTAGE;
+            double gapLeft = clockOnlyRoundHost.Margin.Left + wrPx + gap;
             double maxGapKeepRoomForCaption = timeLeftHost.ActualWidth * 0.42;
             if (gapLeft > maxGapKeepRoomForCaption)
                 gapLeft = maxGapKeepRoomForCaption;
