@@ -108,11 +108,11 @@ namespace BridgeTimer
         {
             if (e.Key == Key.OemPlus || e.Key == Key.Add)
             {
-                if ((MyData.CounterSet + 1) <= Convert.ToDouble(MyData.MinutesPerRound))
+                if ((MyData.CounterSet + 1) <= MyData.MinutesPerRound)
                 {
                     dispatcherTimer.Stop();
                     MyData.CounterSet++;
-                    if (MyData.inTransit == true && MyData.CounterSet > Convert.ToDouble(MyData.WarningTime))
+                    if (MyData.inTransit == true && MyData.CounterSet > MyData.WarningTime)
                     {
                         MyData.inTransit = false;
                         this.counter.Style = textBlockNormal;
@@ -132,7 +132,7 @@ namespace BridgeTimer
                 {
                     dispatcherTimer.Stop();
                     MyData.CounterSet--;
-                    if (MyData.inTransit == false && MyData.CounterSet <= Convert.ToDouble(MyData.WarningTime))
+                    if (MyData.inTransit == false && MyData.CounterSet <= MyData.WarningTime)
                     {
                         this.Background = System.Windows.Media.Brushes.Red;
                         this.counter.Style = textBlockAlert;
@@ -199,7 +199,7 @@ namespace BridgeTimer
                 counter.Margin = new Thickness(0, 0, 0, 0);
                 return;
             }
-            if (counterSet <= Convert.ToDouble(MyData.WarningTime))
+            if (counterSet <= MyData.WarningTime)
             {
                 runningCounter.Counter1 = Math.Truncate(counterSet).ToString() + ":" + ((int)((counterSet - Math.Truncate(counterSet)) * 60)).ToString("D2");
                 counter.Margin = new Thickness(150, 150, 150, 150);
@@ -226,30 +226,30 @@ namespace BridgeTimer
             if ((int)counterSet == totalRoundTime)
             {
                 SetRunningClock(counterSet, false);
-                if (Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBoards)) + 1) > MyData.BoardsPerRound)
+                if (Math.Truncate(((totalRoundTime - counterSet) / totalRoundTime * numberOfBoards) + 1) > MyData.BoardsPerRound)
                 {
                     runningBoard.Counter1 = MyData.BoardsPerRound.ToString() + "/" + numberOfBoards.ToString();
                 }
                 else
                 {
-                    runningBoard.Counter1 = Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBoards)) + 1).ToString() + "/" + numberOfBoards.ToString();
+                    runningBoard.Counter1 = Math.Truncate(((totalRoundTime - counterSet) / totalRoundTime * numberOfBoards) + 1).ToString() + "/" + numberOfBoards.ToString();
                 }
                 runningRound.Counter1 = roundNumber.ToString() + "/" + totalRoundsData.ToString();
             }
             else if (counterSet > 0)
             {
                 SetRunningClock(counterSet, true);
-                if (Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBoards)) + 1) > MyData.BoardsPerRound)
+                if (Math.Truncate(((totalRoundTime - counterSet) / totalRoundTime * numberOfBoards) + 1) > MyData.BoardsPerRound)
                 {
                     runningBoard.Counter1 = MyData.BoardsPerRound.ToString() + "/" + numberOfBoards.ToString();
                 }
                 else
                 {
-                    runningBoard.Counter1 = Math.Truncate(((Convert.ToDouble(totalRoundTime) - counterSet) / Convert.ToDouble(totalRoundTime) * Convert.ToDouble(numberOfBoards)) + 1).ToString() + "/" + numberOfBoards.ToString();
+                    runningBoard.Counter1 = Math.Truncate(((totalRoundTime - counterSet) / totalRoundTime * numberOfBoards) + 1).ToString() + "/" + numberOfBoards.ToString();
                 }
                 runningRound.Counter1 = roundNumber.ToString() + "/" + totalRoundsData.ToString();
 
-                if (MyData.inTransit == false && counterSet <= Convert.ToDouble(MyData.WarningTime))
+                if (MyData.inTransit == false && counterSet <= MyData.WarningTime)
                 {
                     this.Background = System.Windows.Media.Brushes.Red;
                     this.counter.Style = textBlockAlert;
@@ -355,7 +355,7 @@ namespace BridgeTimer
         {
             if (clockPaused)
                 return;
-            MyData.CounterSet -= Convert.ToDouble(MyData.TimerResolutionInSeconds) * 1.0 / 60.0;
+            MyData.CounterSet -= MyData.TimerResolutionInSeconds / 60.0;
             if (MyData.CounterSet <= 0 && MyData.currentRound < MyData.Rounds)
             {
                 normalClose = true;
@@ -447,11 +447,11 @@ namespace BridgeTimer
 
         private void add1_Click(object sender, RoutedEventArgs e)
         {
-            if ((MyData.CounterSet + 1) <= Convert.ToDouble(MyData.MinutesPerRound))
+            if ((MyData.CounterSet + 1) <= MyData.MinutesPerRound)
             {
                 dispatcherTimer.Stop();
                 MyData.CounterSet++;
-                if (MyData.inTransit == true && MyData.CounterSet > Convert.ToDouble(MyData.WarningTime))
+                if (MyData.inTransit == true && MyData.CounterSet > MyData.WarningTime)
                 {
                     MyData.inTransit = false;
                     this.counter.Style = textBlockNormal;
@@ -471,7 +471,7 @@ namespace BridgeTimer
             {
                 dispatcherTimer.Stop();
                 MyData.CounterSet--;
-                if (MyData.inTransit == false && MyData.CounterSet <= Convert.ToDouble(MyData.WarningTime))
+                if (MyData.inTransit == false && MyData.CounterSet <= MyData.WarningTime)
                 {
                     this.Background = System.Windows.Media.Brushes.Red;
                     this.counter.Style = textBlockAlert;

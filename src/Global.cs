@@ -18,7 +18,7 @@ namespace BridgeTimer
         public static int BoardsPerRound = 3;
         public static int Rounds = 8;
         public static int currentRound = 1;
-        public static string filePath = Directory.GetCurrentDirectory().ToString();
+        public static string filePath = Directory.GetCurrentDirectory();
         public static bool inTransit = false;
         public static bool countdownRunning = false;
         public static double CounterSet;

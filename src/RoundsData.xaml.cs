@@ -130,7 +130,7 @@ namespace BridgeTimer
         private void readXMLParameters()
         {
             FileInfo f = new FileInfo(ParameterFilePath());
-            if (Convert.ToInt32(f.Length) < 5)
+            if (f.Length < 5)
                 return; // empty file created   
             reader = XmlReader.Create(ParameterFilePath());                 // get list of parameters
             while (reader.Read())
@@ -241,7 +241,7 @@ namespace BridgeTimer
             }
             else
             {
-                tournament.Text = MyData.TournamentLastUsed.ToString();
+                tournament.Text = MyData.TournamentLastUsed;
                 roundTime.Text = MyData.MinutesPerRound.ToString();
                 transitionTime.Text = MyData.TransitionTime.ToString();
                 warningTime.Text = MyData.WarningTime.ToString();

@@ -95,7 +95,7 @@ namespace BridgeTimer
 
             else
             {
-                StartGameCounter(Convert.ToDouble(MyData.MinutesPerRound));
+                StartGameCounter(MyData.MinutesPerRound);
             }
 
         }
@@ -116,7 +116,7 @@ namespace BridgeTimer
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            StartGameCounter(Convert.ToDouble(MyData.MinutesPerRound));
+            StartGameCounter(MyData.MinutesPerRound);
 
 
         }
