@@ -96,7 +96,7 @@ namespace BridgeTimer
 
             dispatcherTimer = new DispatcherTimer();
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
-            dispatcherTimer.Interval = new TimeSpan(0, 0, 1);
+            dispatcherTimer.Interval = new TimeSpan(0, 0, MyData.TimerResolutionInSeconds);
             if (!clockPaused)
                 dispatcherTimer.Start();
             UpdatePlayPauseButton();
@@ -362,7 +362,6 @@ namespace BridgeTimer
                 dispatcherTimer.Stop();
                 MyData.currentRound++;
                 MyData.secondaryScreen = MyData.CurrentScreen(this);
-                normalClose = true;
                 TimeOutSound();
                 Transition transition = new Transition();
                 transition.Show();
