@@ -77,7 +77,7 @@ namespace BridgeTimer
             textBlockNormal.Setters.Add(new Setter(Control.LayoutTransformProperty, this.LayoutTransform));
 
             this.textBlockAlert = new Style(typeof(System.Windows.Controls.TextBlock));
-            textBlockAlert.Setters.Add(new Setter(Control.ForegroundProperty, Foreground = System.Windows.Media.Brushes.White));                       
+            textBlockAlert.Setters.Add(new Setter(Control.ForegroundProperty, System.Windows.Media.Brushes.White));
             this.counter.Style = textBlockNormal;
             this.board.Style = textBlockNormal;
             this.rounds.Style = textBlockNormal;
